@@ -1,0 +1,71 @@
+using System;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Asks the Android activity to log in at start; only a callback result other than "0" shows the
+/// Str button to retry.
+/// </summary>
+public class Test : MonoBehaviour
+{
+    public Button Str;
+    private void Start()
+    {
+        if (HasApi.Instance.Scripts)
+        {
+            HasApi.Instance.SetActives(gameObject, false);
+            return;
+        }
+        OnClick();
+        Str.gameObject.SetActive(false);
+        Java_Login();
+    }
+    private void OnClick()
+    {
+        Str.onClick.AddListener(() =>
+        {
+            Java_Login();
+        });
+    }
+
+
+    private void Java_Login()
+    {
+        try
+        {
+            AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+            AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
+            jo.Call("login");
+        }
+        catch (Exception)
+        {
+
+        }
+    }
+    /// <summary>
+    /// Takes its name from the native side, which sends the login result back to this object by
+    /// message.
+    /// </summary>
+    private void loginCallback(string _content)
+    {
+        SetUILabelText(ref _content);
+    }
+    private void SetUILabelText(ref string value)
+    {
+        // The "Come from:" prefix is stripped before comparing, so a callback of "Come from:0"
+        // counts as "0".
+        string stringWithNoSpace = Regex.Replace(value, "Come from:", "");
+        value = stringWithNoSpace;
+        if (value == "0")
+        {
+            HasApi.Instance.Scripts = true;
+            HasApi.Instance.SetActives(gameObject, false);
+            return;
+        }
+        Str.gameObject.SetActive(true);
+    }
+    private void OnGUI()
+    {
+    }
+}
