@@ -238,6 +238,7 @@ public class myElement : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDra
         else
         {
             gridManage.DaEventSystem();
+            currentParent.GetComponent<myGrid>().AddElement(transform);
         }
         transform.GetComponent<Image>().raycastTarget = true;
         //拖拽归零
@@ -351,7 +352,7 @@ public class myElement : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDra
             else
             {
                 //越界判断
-                if (temp > 24)
+                if (temp >= 24)
                 {
                     return null;
                 }
@@ -378,13 +379,13 @@ public class myElement : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDra
             {
                 return currentParent.parent.GetChild(temp + 1).Find("Elememt(Clone)");
             }
-            else if (delta.y > 50)
+            else if (delta.y > 50 && temp >= 6)
             {
                 // Diagonals: right-up is temp - 5 and right-down is temp + 7. For example, cell 8
                 // gives 3 or 15. A y of exactly ±50 returns null.
                 return currentParent.parent.GetChild(temp - 5).Find("Elememt(Clone)");
             }
-            else if (delta.y < -50)
+            else if (delta.y < -50 && temp < 24)
             {
                 return currentParent.parent.GetChild(temp + 7).Find("Elememt(Clone)");
             }
@@ -405,12 +406,12 @@ public class myElement : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDra
             {
                 return currentParent.parent.GetChild(temp - 1).Find("Elememt(Clone)");
             }
-            else if (delta.y > 50)
+            else if (delta.y > 50 && temp >= 6)
             {
                 // Left-up is temp - 7 and left-down is temp + 5.
                 return currentParent.parent.GetChild(temp - 7).Find("Elememt(Clone)");
             }
-            else if (delta.y < -50)
+            else if (delta.y < -50 && temp < 24)
             {
                 return currentParent.parent.GetChild(temp + 5).Find("Elememt(Clone)");
             }
