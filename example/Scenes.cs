@@ -129,12 +129,19 @@ public static class Scenes
     // Until the grid has kept a board with no line of three.
     public static void WaitForBoard()
     {
-        Host.RunUntil(() => !Board().Contains(-1) && !HasLine(Board()));
+        Host.RunUntil(Full);
         Host.Run(0.2f);
     }
 
-    // Input is on, every cell holds a tile in its place, and no line is left.
-    public static bool Settled() => Find<EventSystem>().enabled && !Board().Contains(-1) && !HasLine(Board())
+    // Every cell holds a tile and no line of three stands.
+    static bool Full()
+    {
+        var b = Board();
+        return !b.Contains(-1) && !HasLine(b);
+    }
+
+    // Input is on, the board is full with no line, and every tile is in its place.
+    public static bool Settled() => Find<EventSystem>().enabled && Full()
         && Cells().All(c => c.GetComponentInChildren<myElement>().transform.localPosition == Vector3.zero);
 
     // The first swap with a neighbour that makes (or makes no) line of three, as a drag in pixels.
