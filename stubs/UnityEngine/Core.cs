@@ -111,7 +111,7 @@ namespace UnityEngine
 
         public Transform parent => parentTransform;
         public Transform root => parentTransform == null ? this : parentTransform.root;
-        List<Transform> Siblings => parentTransform == null ? Host.roots : parentTransform.children;
+        internal List<Transform> Siblings => parentTransform == null ? Host.roots : parentTransform.children;
 
         public Vector3 position
         {
@@ -392,7 +392,7 @@ namespace UnityEngine
                 t.gameObject.destroyed = true;
                 t.gameObject.components.ForEach(c => c.destroyed = true);
             }
-            (go.transform.parent == null ? roots : go.transform.parent.children).Remove(go.transform);
+            go.transform.Siblings.Remove(go.transform);
         }
     }
 }
