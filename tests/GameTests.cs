@@ -33,6 +33,16 @@ public class GameTests
         Scenes.WaitForBoard();
     }
 
+    // The cover shows at once, and the next scene loads only once its 1 s fade has ended.
+    static void LoadsAfterTheCoverFadesIn(CanvasGroup cover, string scene, string next)
+    {
+        Assert.True(cover.gameObject.activeSelf);
+        Host.Run(0.9f);
+        Assert.Equal(scene, Host.scene);
+        Host.Run(0.2f);
+        Assert.Equal(next, Host.scene);
+    }
+
     [Fact]
     public void Title_cover_fades_out_and_start_fades_it_back_in_then_loads_the_level_map()
     {
@@ -44,11 +54,7 @@ public class GameTests
         Assert.False(title.bg.gameObject.activeSelf);
 
         title.GetComponent<Button>().onClick.Invoke();
-        Assert.True(title.bg.gameObject.activeSelf);
-        Host.Run(0.9f);
-        Assert.Equal("Title", Host.scene);
-        Host.Run(0.2f);
-        Assert.Equal("GuanQia", Host.scene);
+        LoadsAfterTheCoverFadesIn(title.bg, "Title", "GuanQia");
     }
 
     [Fact]
@@ -139,11 +145,7 @@ public class GameTests
         var map = Scenes.Find<GuanQia>();
         map.GameStartBtn[1].onClick.Invoke();
         Assert.Equal(2, PlayerPrefs.GetInt("Btnnum"));
-        Assert.True(map.bg.gameObject.activeSelf);
-        Host.Run(0.9f);
-        Assert.Equal("GuanQia", Host.scene);
-        Host.Run(0.2f);
-        Assert.Equal("GameScence", Host.scene);
+        LoadsAfterTheCoverFadesIn(map.bg, "GuanQia", "GameScence");
     }
 
     [Fact]
