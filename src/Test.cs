@@ -4,8 +4,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Asks the Android activity to log in at start; only a callback result other than "0" shows the
-/// Str button to retry.
+/// Asks the Android activity to log in at start; a callback result other than "0", or a login call
+/// that fails, shows the Str button to retry.
 /// </summary>
 public class Test : MonoBehaviour
 {
@@ -40,7 +40,7 @@ public class Test : MonoBehaviour
         }
         catch (Exception)
         {
-
+            Str.gameObject.SetActive(true);
         }
     }
     /// <summary>

@@ -307,7 +307,7 @@ public class myElement : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDra
             {
                 transform.DOLocalMove(Vector3.zero, 0.5f).SetUpdate(true).SetEase(Ease.Linear).OnComplete(() => { OnIsReset(); });
 
-                target.DOLocalMove(Vector3.zero, 0.5f).SetUpdate(true).SetEase(Ease.Linear).OnComplete(() => { OnIsReset(); });
+                target.DOLocalMove(Vector3.zero, 0.5f).SetUpdate(true).SetEase(Ease.Linear);
             }
             #endregion
         }

@@ -258,6 +258,8 @@ public class GameTests
         Assert.True(Host.RunUntil(Scenes.Settled));
         var gone = tiles.Where(t => t == null).ToList();
         Assert.True(gone.Count >= 3 && GameCrl.Instance.CiInt >= gone.Count);
+        // This seed's swap makes one line of three: each of its tiles is marked once.
+        Assert.All(gone, t => Assert.Equal(1, t.score));
         Assert.All(gone, t => Assert.True(t.transform.position == score.scoreText.transform.position && t.transform.Find("flow(Clone)") is object));
         Assert.True(score.currentScore >= 20 * GameCrl.Instance.CiInt);
         Assert.Equal(score.currentScore, GameCrl.Instance.score);
