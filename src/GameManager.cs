@@ -35,8 +35,8 @@ public class GameManager
     /// </summary>
     public void Move(Transform Pos, Vector3 Trans, float Times, Action action = null)
     {
-        var sdasd = Pos.transform.DOMove(Trans, Times).SetEase(Ease.Linear);
-        sdasd.onComplete = () =>
+        var tween = Pos.transform.DOMove(Trans, Times).SetEase(Ease.Linear);
+        tween.onComplete = () =>
         {
             action?.Invoke();
         };
@@ -44,8 +44,8 @@ public class GameManager
 
     public void Fade(CanvasGroup Pos, float Trans, float Times, Action action = null)
     {
-        var sdasd = Pos.DOFade(Trans, Times).SetEase(Ease.Linear);
-        sdasd.onComplete = () =>
+        var tween = Pos.DOFade(Trans, Times).SetEase(Ease.Linear);
+        tween.onComplete = () =>
         {
             action?.Invoke();
         };
@@ -92,13 +92,12 @@ public class GameManager
     /// </summary>
     public string UpdateTime(int inputTime)
     {
-        int realTime = inputTime;
-        int hours = realTime / 60;
-        int minutes = realTime % 60;
-        string str2 = hours < 10 ? "0" + hours : hours.ToString();
+        int hours = inputTime / 60;
+        int minutes = inputTime % 60;
+        string hoursText = hours < 10 ? "0" + hours : hours.ToString();
 
-        string str1 = minutes < 10 ? "0" + minutes : minutes.ToString();
-        return str2 + str1;
+        string minutesText = minutes < 10 ? "0" + minutes : minutes.ToString();
+        return hoursText + minutesText;
     }
 
     public void Sound(AudioSource source,AudioClip Cilp)
