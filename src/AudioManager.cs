@@ -80,7 +80,7 @@ public class AudioManager : MonoBehaviour
         {
             // Starting with music on sets full volume on both sources, while toggling it back on
             // uses 0.5 for background music.
-            isMusic = value == 1 ? true : false;
+            isMusic = value == 1;
         }
         else
         {

@@ -87,7 +87,7 @@ public class GridManange : MonoBehaviour
             {
                 if (!_myChildelements[i].isHaveElement)
                 {
-                    GameObject ele = GameObject.Instantiate(prefabElement, Vector3.zero, Quaternion.Euler(0, 0, 0)) as GameObject;
+                    GameObject ele = GameObject.Instantiate(prefabElement, Vector3.zero, Quaternion.Euler(0, 0, 0));
                     _myChildelements[i].AddElement(ele.transform);
 
                 }
@@ -262,12 +262,12 @@ public class GridManange : MonoBehaviour
                     // from row 4 - i up to row 0 fills all 5 - i of them.
                     for (int a = 0; a < 5 - i; a++)
                     {
-                        GameObject ele = GameObject.Instantiate(prefabElement, Vector3.zero, Quaternion.Euler(0, 0, 0)) as GameObject;
+                        GameObject ele = GameObject.Instantiate(prefabElement, Vector3.zero, Quaternion.Euler(0, 0, 0));
                         int index = j - (i + a) * 6;
                         _myChildelements[index].AddElement(ele.transform);
                         // Starts the new piece above its cell by (6 - i) cell heights, so every
                         // piece in one column falls from the same height.
-                        ele.transform.localPosition = new Vector3(0, (6 - i - a + a) * ele.GetComponent<RectTransform>().rect.height, 0);
+                        ele.transform.localPosition = new Vector3(0, (6 - i) * ele.GetComponent<RectTransform>().rect.height, 0);
                     }
                     break;
                 }

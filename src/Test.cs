@@ -55,8 +55,7 @@ public class Test : MonoBehaviour
     {
         // The "Come from:" prefix is stripped before comparing, so a callback of "Come from:0"
         // counts as "0".
-        string stringWithNoSpace = Regex.Replace(value, "Come from:", "");
-        value = stringWithNoSpace;
+        value = Regex.Replace(value, "Come from:", "");
         if (value == "0")
         {
             HasApi.Instance.Scripts = true;

@@ -63,7 +63,7 @@ public class myElement : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDra
         Effectexplode = gridManage.Effectsexplode[elementType];
 
         //正确得到精灵素材
-        image.sprite = Resources.Load<Sprite>((prefixSprite + elementType).ToString());
+        image.sprite = Resources.Load<Sprite>(prefixSprite + elementType);
         //获取父级对象
         currentParent = transform.parent;
         //分数管理组件
