@@ -87,7 +87,7 @@ public class GridManange : MonoBehaviour
             {
                 if (!_myChildelements[i].isHaveElement)
                 {
-                    GameObject ele = GameObject.Instantiate(prefabElement, Vector3.zero, Quaternion.Euler(0, 0, 0));
+                    GameObject ele = GameObject.Instantiate(prefabElement, Vector3.zero, Quaternion.identity);
                     _myChildelements[i].AddElement(ele.transform);
 
                 }
@@ -262,7 +262,7 @@ public class GridManange : MonoBehaviour
                     // from row 4 - i up to row 0 fills all 5 - i of them.
                     for (int a = 0; a < 5 - i; a++)
                     {
-                        GameObject ele = GameObject.Instantiate(prefabElement, Vector3.zero, Quaternion.Euler(0, 0, 0));
+                        GameObject ele = GameObject.Instantiate(prefabElement, Vector3.zero, Quaternion.identity);
                         int index = j - (i + a) * 6;
                         _myChildelements[index].AddElement(ele.transform);
                         // Starts the new piece above its cell by (6 - i) cell heights, so every

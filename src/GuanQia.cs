@@ -134,7 +134,7 @@ public class GuanQia : MonoBehaviour
         // Starting from zero scale makes the panel pop in. OnComplete snaps the scale to exactly
         // one.
         headPanel.transform.GetComponent<RectTransform>().localScale = Vector3.zero;
-        headPanel.transform.GetComponent<RectTransform>().DOScale(new Vector3(1.0f, 1.0f, 1.0f), 0.7f)
+        headPanel.transform.GetComponent<RectTransform>().DOScale(Vector3.one, 0.7f)
             .OnComplete(() => {
                 headPanel.transform.GetComponent<RectTransform>().localScale = Vector3.one;
             });
@@ -157,7 +157,7 @@ public class GuanQia : MonoBehaviour
         SelfHeadSp.sprite = headSprites[tempint];
 
         //隐藏头像界面
-        headPanel.transform.GetComponent<RectTransform>().DOScale(new Vector3(0.0f, 0.0f, 0.0f), 0.7f)
+        headPanel.transform.GetComponent<RectTransform>().DOScale(Vector3.zero, 0.7f)
             .OnComplete(() => {
                 headPanel.SetActive(false);
             });
@@ -206,11 +206,11 @@ public class GuanQia : MonoBehaviour
         tishi.transform.GetComponent<RectTransform>().localScale = Vector3.zero;
         // The hint pops in over 0.7s, holds for 1s (scaling to the same value), shrinks over 0.3s,
         // then hides: about 2s in total.
-        tishi.transform.GetComponent<RectTransform>().DOScale(new Vector3(1.0f, 1.0f, 1.0f), 0.7f)
+        tishi.transform.GetComponent<RectTransform>().DOScale(Vector3.one, 0.7f)
             .OnComplete(() => {
-                tishi.transform.GetComponent<RectTransform>().DOScale(new Vector3(1.0f, 1.0f, 1.0f), 1.0f)
+                tishi.transform.GetComponent<RectTransform>().DOScale(Vector3.one, 1.0f)
             .OnComplete(() => {
-                tishi.transform.GetComponent<RectTransform>().DOScale(new Vector3(0.0f, 0.0f, 0.0f), 0.3f)
+                tishi.transform.GetComponent<RectTransform>().DOScale(Vector3.zero, 0.3f)
             .OnComplete(() => {
                 tishi.SetActive(false);
             });
@@ -230,7 +230,7 @@ public class GuanQia : MonoBehaviour
         BtnObj.transform.GetComponent<RectTransform>().DOScale(new Vector3(1.3f, 1.3f, 1.0f), 0.7f)
             .OnComplete(() =>
             {
-                BtnObj.transform.GetComponent<RectTransform>().DOScale(new Vector3(1.0f, 1.0f, 1.0f), 1.0f)
+                BtnObj.transform.GetComponent<RectTransform>().DOScale(Vector3.one, 1.0f)
             .OnComplete(() =>
             {
                 // It restarts itself on completion, so the pulse loops every 1.7s for as long as

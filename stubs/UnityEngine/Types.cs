@@ -42,7 +42,7 @@ namespace UnityEngine
     // Rotation is not modelled: every rotation is the identity.
     public struct Quaternion
     {
-        public static Quaternion Euler(float x, float y, float z) => default;
+        public static Quaternion identity => default;
     }
 
     public struct Color
