@@ -40,8 +40,8 @@ public class myElement : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDra
     public int score;
     //分数管理组件
     private ScoreManange scoreManage;
-    private bool ISCan;
-    private Vector3 mouse,mouse2;
+    private bool isPressed;
+    private Vector3 releasePosition,pressPosition;
     #region
     private void Awake()
     {
@@ -81,17 +81,17 @@ public class myElement : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDra
             isReset = false;
         }
 
-        // ISCan is set in OnPointerDown. The release is read from Input here, not in OnPointerUp.
-        if (ISCan)
+        // isPressed is set in OnPointerDown. The release is read from Input here, not in OnPointerUp.
+        if (isPressed)
         {
             if (Input.GetMouseButtonDown(0))
             {
-                mouse2 = Input.mousePosition;
+                pressPosition = Input.mousePosition;
             }
             if (Input.GetMouseButtonUp(0))
             {
-                mouse = Input.mousePosition;
-                ISCan = false;
+                releasePosition = Input.mousePosition;
+                isPressed = false;
                 MouseUp();
             }
         }
@@ -134,8 +134,8 @@ public class myElement : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDra
             gridManage._isRefresh = true;
             // The upper bound is excluded, so the multiplier is 20 to 29. For example, score 3
             // adds 60 to 87.
-            int i = UnityEngine.Random.Range(20, 30);
-            scoreManage.currentScore += score * i;
+            int multiplier = UnityEngine.Random.Range(20, 30);
+            scoreManage.currentScore += score * multiplier;
             GameCrl.Instance.score = scoreManage.currentScore;
             GameCrl.Instance.CiInt++;
             // Clearing the flag stops a second call from scoring the same tile again.
@@ -164,7 +164,7 @@ public class myElement : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDra
     #region UGUI事件中的：鼠标按下事件
     public void OnPointerDown(PointerEventData eventData)
     {
-        ISCan = true;
+        isPressed = true;
         //判断当鼠标为左键时所做的事
         if (eventData.button == PointerEventData.InputButton.Left)
         {
@@ -229,8 +229,8 @@ public class myElement : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDra
         // later by the tween callbacks.
         gridManage.GuanEventSystem();
         // The drag direction is the release position minus the press position, in screen pixels.
-        Vector3 offSet1 = mouse - mouse2;
-        Transform target = CanMoveDrag(offSet1);
+        Vector3 drag = releasePosition - pressPosition;
+        Transform target = CanMoveDrag(drag);
         if (target != null)
         {
             SwapParent(target);
@@ -242,7 +242,7 @@ public class myElement : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDra
         }
         transform.GetComponent<Image>().raycastTarget = true;
         //拖拽归零
-        mouse = Vector3.zero; mouse2 = Vector3.zero;
+        releasePosition = Vector3.zero; pressPosition = Vector3.zero;
         // x = 1000 parks the selection box off-screen.
         clickBox.localPosition = new Vector3(1000, 0, 0);
     }
@@ -328,15 +328,15 @@ public class myElement : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDra
     #region 判断是否可以选中
     Transform CanMoveDrag(Vector3 delta)
     {
-        // The cell index sits in a six-wide grid: row = temp / 6, column = temp % 6.
-        int temp = currentParent.GetSiblingIndex();
+        // The cell index sits in a six-wide grid: row = cellIndex / 6, column = cellIndex % 6.
+        int cellIndex = currentParent.GetSiblingIndex();
         //根据偏移量来判断当前元素鼠标拖拽的方向
         if (Mathf.Abs(delta.x) < Mathf.Abs(delta.y))
         {
             if (delta.y > 0)
             {
                 //越界判断
-                if (temp < 6)
+                if (cellIndex < 6)
                 {
                     // The top row (indices 0 to 5) has no cell above it.
                     return null;
@@ -346,13 +346,13 @@ public class myElement : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDra
                 {
                     // Tiles are found by the child name "Elememt(Clone)", so the prefab name must
                     // match.
-                    return currentParent.parent.GetChild(temp - 6).Find("Elememt(Clone)");
+                    return currentParent.parent.GetChild(cellIndex - 6).Find("Elememt(Clone)");
                 }
             }
             else
             {
                 //越界判断
-                if (temp >= 24)
+                if (cellIndex >= 24)
                 {
                     return null;
                 }
@@ -360,7 +360,7 @@ public class myElement : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDra
                 //向下移动
                 if (delta.x < 50 && delta.x > -50)
                 {
-                    return currentParent.parent.GetChild(temp + 6).Find("Elememt(Clone)");
+                    return currentParent.parent.GetChild(cellIndex + 6).Find("Elememt(Clone)");
                 }
             }
 
@@ -369,7 +369,7 @@ public class myElement : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDra
         if (delta.x > 0)
         {
             //越界判断
-            if (temp % 6 == 5)
+            if (cellIndex % 6 == 5)
             {
                 // Column 5 is the right edge.
                 return null;
@@ -377,17 +377,17 @@ public class myElement : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDra
             //向右移动
             if (delta.y < 50 && delta.y > -50)
             {
-                return currentParent.parent.GetChild(temp + 1).Find("Elememt(Clone)");
+                return currentParent.parent.GetChild(cellIndex + 1).Find("Elememt(Clone)");
             }
-            else if (delta.y > 50 && temp >= 6)
+            else if (delta.y > 50 && cellIndex >= 6)
             {
-                // Diagonals: right-up is temp - 5 and right-down is temp + 7. For example, cell 8
-                // gives 3 or 15. A y of exactly ±50 returns null.
-                return currentParent.parent.GetChild(temp - 5).Find("Elememt(Clone)");
+                // Diagonals: right-up is cellIndex - 5 and right-down is cellIndex + 7. For example,
+                // cell 8 gives 3 or 15. A y of exactly ±50 returns null.
+                return currentParent.parent.GetChild(cellIndex - 5).Find("Elememt(Clone)");
             }
-            else if (delta.y < -50 && temp < 24)
+            else if (delta.y < -50 && cellIndex < 24)
             {
-                return currentParent.parent.GetChild(temp + 7).Find("Elememt(Clone)");
+                return currentParent.parent.GetChild(cellIndex + 7).Find("Elememt(Clone)");
             }
             else
             {
@@ -397,23 +397,23 @@ public class myElement : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDra
         else
         {
             //越界判断
-            if (temp % 6 == 0)
+            if (cellIndex % 6 == 0)
             {
                 return null;
             }
             //向左移动
             if (delta.y < 50 && delta.y > -50)
             {
-                return currentParent.parent.GetChild(temp - 1).Find("Elememt(Clone)");
+                return currentParent.parent.GetChild(cellIndex - 1).Find("Elememt(Clone)");
             }
-            else if (delta.y > 50 && temp >= 6)
+            else if (delta.y > 50 && cellIndex >= 6)
             {
-                // Left-up is temp - 7 and left-down is temp + 5.
-                return currentParent.parent.GetChild(temp - 7).Find("Elememt(Clone)");
+                // Left-up is cellIndex - 7 and left-down is cellIndex + 5.
+                return currentParent.parent.GetChild(cellIndex - 7).Find("Elememt(Clone)");
             }
-            else if (delta.y < -50 && temp < 24)
+            else if (delta.y < -50 && cellIndex < 24)
             {
-                return currentParent.parent.GetChild(temp + 5).Find("Elememt(Clone)");
+                return currentParent.parent.GetChild(cellIndex + 5).Find("Elememt(Clone)");
             }
             else
             {
@@ -430,11 +430,11 @@ public class myElement : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDra
     //判断是否可以消除
     bool CanRemove(Transform target)
     {
-        int targetTemp = target.parent.GetSiblingIndex();
-        int currentTemp = transform.parent.GetSiblingIndex();
+        int targetIndex = target.parent.GetSiblingIndex();
+        int currentIndex = transform.parent.GetSiblingIndex();
 
         //排除条件:
-        if (Mathf.Abs(targetTemp - currentTemp) != 1 && Mathf.Abs(targetTemp - currentTemp) != 10)
+        if (Mathf.Abs(targetIndex - currentIndex) != 1 && Mathf.Abs(targetIndex - currentIndex) != 10)
         {
             return false;
         }

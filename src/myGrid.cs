@@ -13,16 +13,16 @@ public class myGrid : MonoBehaviour
     {
         // GetComponentsInChildren includes this transform itself, so a length above 1 means a
         // child exists. Self is skipped below.
-        Transform[] temp = transform.GetComponentsInChildren<Transform>();
-        if (temp.Length > 1)
+        Transform[] children = transform.GetComponentsInChildren<Transform>();
+        if (children.Length > 1)
         {
-            for (int i = 0; i < temp.Length; i++)
+            for (int i = 0; i < children.Length; i++)
             {
                 //判断是否是自己
-                if (temp[i] != transform)
+                if (children[i] != transform)
                 {
                     //摧毁子物体
-                    Destroy(temp[i].gameObject);
+                    Destroy(children[i].gameObject);
                 }
             }
         }
@@ -37,16 +37,16 @@ public class myGrid : MonoBehaviour
     //销毁元素
     public void DestroyElement()
     {
-        Transform[] temp = transform.GetComponentsInChildren<Transform>();
-        if (temp.Length > 1)
+        Transform[] children = transform.GetComponentsInChildren<Transform>();
+        if (children.Length > 1)
         {
-            for (int i = 0; i < temp.Length; i++)
+            for (int i = 0; i < children.Length; i++)
             {
                 //判断是否是自己
-                if (temp[i] != transform)
+                if (children[i] != transform)
                 {
                     //摧毁子物体
-                    Destroy(temp[i].gameObject);
+                    Destroy(children[i].gameObject);
                 }
             }
         }
