@@ -62,7 +62,7 @@ public class GridManange : MonoBehaviour
             }
             if (_isRefresh)
             {
-                isRefreshElement();
+                RefreshElement();
             }
 
         }
@@ -121,7 +121,7 @@ public class GridManange : MonoBehaviour
     /// <returns></returns>
     public bool IsResetGrid()
     {
-        bool hasElement = false;
+        bool hasLine = false;
         for (int j = 0; j < _myChildelements.Length; j++)
         {
             // Only columns 1 to 4 can be the middle of a horizontal three, so j - 1 and j + 1 stay
@@ -134,7 +134,7 @@ public class GridManange : MonoBehaviour
 
                 if (ele1 != null && ele2 != null && ele3 != null && ele2.elementType == ele1.elementType && ele2.elementType == ele3.elementType)
                 {
-                    hasElement = true;
+                    hasLine = true;
                 }
             }
             // Vertical checks take indices 6 to 23 as the middle cell, which assumes 30 cells (5
@@ -147,18 +147,18 @@ public class GridManange : MonoBehaviour
 
                 if (ele1 != null && ele2 != null && ele3 != null && ele2.elementType == ele1.elementType && ele2.elementType == ele3.elementType)
                 {
-                    hasElement = true;
+                    hasLine = true;
                 }
             }
         }
 
 
-        return hasElement;
+        return hasLine;
     }
 
     public bool SignElement()
     {
-        bool hasElement = false;
+        bool hasLine = false;
         for (int j = 0; j < _myChildelements.Length; j++)
         {
             if (j % 6 != 0 && j % 6 != 5)
@@ -177,7 +177,7 @@ public class GridManange : MonoBehaviour
                     ele1.score++;
                     ele2.score++;
                     ele3.score++;
-                    hasElement = true;
+                    hasLine = true;
                 }
             }
             if (j < 24 && j > 5)
@@ -194,13 +194,13 @@ public class GridManange : MonoBehaviour
                     ele1.score++;
                     ele2.score++;
                     ele3.score++;
-                    hasElement = true;
+                    hasLine = true;
                 }
             }
         }
         _isBegin_first = false;
         _isOver_back = true;
-        return hasElement;
+        return hasLine;
     }
 
 
@@ -221,7 +221,7 @@ public class GridManange : MonoBehaviour
         _isOver_back = false;
     }
 
-    void isRefreshElement()
+    void RefreshElement()
     {
         _isRefresh = false;
 

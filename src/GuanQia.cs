@@ -146,15 +146,15 @@ public class GuanQia : MonoBehaviour
     void SetHeadSp(GameObject HeadName)
     {
         //截取出头像精灵ID
-        int tempint = int.Parse(HeadName.name);
+        int newHeadId = int.Parse(HeadName.name);
         //设置新的Key
         if (PlayerPrefs.HasKey("HeadId"))
         {
-            PlayerPrefs.SetInt("HeadId", tempint);
+            PlayerPrefs.SetInt("HeadId", newHeadId);
         }
 
         //替换新的精灵
-        SelfHeadSp.sprite = headSprites[tempint];
+        SelfHeadSp.sprite = headSprites[newHeadId];
 
         //隐藏头像界面
         headPanel.transform.GetComponent<RectTransform>().DOScale(Vector3.zero, 0.7f)

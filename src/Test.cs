@@ -49,9 +49,9 @@ public class Test : MonoBehaviour
     /// </summary>
     private void loginCallback(string _content)
     {
-        SetUILabelText(ref _content);
+        CheckLoginResult(ref _content);
     }
-    private void SetUILabelText(ref string value)
+    private void CheckLoginResult(ref string value)
     {
         // The "Come from:" prefix is stripped before comparing, so a callback of "Come from:0"
         // counts as "0".
